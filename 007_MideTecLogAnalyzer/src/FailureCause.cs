@@ -1,0 +1,14 @@
+namespace MideTec.LogAnalyzer
+{
+    /// <summary>
+    /// Causes in the order FindoutFailureCause checks them.
+    /// </summary>
+    enum FailureCause
+    {
+        PowerSupply,
+        NetworkProblem,
+        Overheating,
+        Undercooling,
+        CameraLagging
+    }
+}
