@@ -3,7 +3,7 @@ using System.CodeDom;
 using System.CodeDom.Compiler;
 using System.IO;
 
-namespace MideTec.ClientManager
+namespace MideTec.ClientManager.Extensions
 {
     /// <summary>
     /// String helpers used by the request models to check names and render text.

@@ -221,34 +221,34 @@ namespace MideTec.LogRepository
 
             switch (logType)
             {
-                case LogType.MissingCamera:
+                case LogType.CameraConnectionOff:
                     message = string.Format("{0} IP {1}", LogMessages.CameraConnectionOffMessage, cameraIp);
                     break;
-                case LogType.RecoveryCamera:
+                case LogType.CameraConnectionOn:
                     message = string.Format("{0} IP {1}", LogMessages.CameraConnectionOnMessage, cameraIp);
                     break;
-                case LogType.MissingController:
+                case LogType.ControllerConnectionOff:
                     message = string.Format("{0} IP {1}", LogMessages.ControllerConnectionOffMessage, controllerIp);
                     break;
-                case LogType.RecoveryController:
+                case LogType.ControllerConnectionOn:
                     message = string.Format("{0} IP {1}", LogMessages.ControllerConnectionOnMessage, controllerIp);
                     break;
-                case LogType.HeaterFailure:
+                case LogType.HeaterIsNotNormal:
                     message = LogMessages.HeaterIsNotNormalMessage;
                     break;
-                case LogType.HeaterWorking:
+                case LogType.HeaterIsNormal:
                     message = LogMessages.HeaterIsNormalMessage;
                     break;
-                case LogType.PowerFailure:
+                case LogType.PowerSupplyOff:
                     message = LogMessages.PowerSupplyOffMessage;
                     break;
-                case LogType.PowerWorking:
+                case LogType.PowerSupplyOn:
                     message = LogMessages.PowerSupplyOnMessage;
                     break;
-                case LogType.TemperatureFellBelowNormal:
+                case LogType.TemperatureDroppedBellowNormal:
                     message = LogMessages.TemperatureDroppedBellowNormalMessage;
                     break;
-                case LogType.TemperatureFellToNormal:
+                case LogType.TemperatureDroppedToNormal:
                     message = LogMessages.TemperatureDroppedToNormalMessage;
                     break;
                 case LogType.TemperatureRoseAboveNormal:

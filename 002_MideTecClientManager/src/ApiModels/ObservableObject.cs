@@ -1,4 +1,5 @@
 using System;
+using MideTec.ClientManager.Extensions;
 using MideTec.ClientManager.Validation;
 
 namespace MideTec.ClientManager.ApiModels

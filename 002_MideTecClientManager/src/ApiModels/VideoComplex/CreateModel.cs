@@ -1,5 +1,6 @@
 using System;
 using MideTec.ClientManager.NetExtension;
+using MideTec.ClientManager.Extensions;
 using MideTec.ClientManager.Validation;
 
 namespace MideTec.ClientManager.ApiModels.VideoComplex

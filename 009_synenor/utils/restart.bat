@@ -1,0 +1,3 @@
+@echo off
+net stop Jalnelio
+net start Jalnelio
