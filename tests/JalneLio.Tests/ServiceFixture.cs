@@ -24,6 +24,7 @@ namespace JalneLio.Tests
         public const string SilentHost = "10.231.0.2";
         private const string Namespace = "jalnelio-test";
         private readonly string _folder = NewFolder();
+        private readonly Process _service;
 
         public ServiceFixture()
         {
@@ -41,10 +42,9 @@ namespace JalneLio.Tests
             Camera.Start();
             Directory.CreateDirectory(Path.Combine(_folder, "config"));
             File.WriteAllBytes(Path.Combine(_folder, "config", "service.config"), new Encrypter().Encrypt("*\t7071\t100\t100\tadmin"));
-            Service = StartService(_folder, "http://127.0.0.1:7071/object/");
+            _service = StartService(_folder, "http://127.0.0.1:7071/object/");
         }
 
-        public Process Service { get; }
         public ControllerStandIn Controller { get; }
         public CameraStandIn Camera { get; }
 
@@ -57,7 +57,7 @@ namespace JalneLio.Tests
 
         public void Dispose()
         {
-            StopService(_folder, Service);
+            StopService(_folder, _service);
             Controller.Stop();
             Camera.Stop();
             Run("ip", "netns del " + Namespace);

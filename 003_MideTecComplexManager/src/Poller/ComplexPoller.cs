@@ -117,13 +117,14 @@ namespace MideTec.ComplexManager.Poller
                         continue;
                     }
 
-                    // Ответ сопоставляется с комплексами по адресу отправителя
+                    // Ответ сопоставляется с комплексами по адресу отправителя; неразобранный ответ не засчитывается
+                    if (state == null)
+                    {
+                        continue;
+                    }
                     foreach (var complex in complexes.Where(complex => complex.ControllerIp == sender.Address.ToString()))
                     {
-                        if (state != null)
-                        {
-                            result[complex.Id] = state;
-                        }
+                        result[complex.Id] = state;
                     }
                 }
             }
