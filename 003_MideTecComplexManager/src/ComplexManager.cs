@@ -5,6 +5,7 @@ using MideTec.ComplexManager.ComplexController;
 using MideTec.ComplexManager.ComplexLogger;
 using MideTec.ComplexManager.ComplexState;
 using MideTec.ComplexManager.Poller;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -24,6 +25,7 @@ namespace MideTec.ComplexManager
         private Controller _videoComplexController;
         private IPoller<ComplexPollResult> _videoComplexPoller;
         private bool _isComplexManagerWorking;
+        private int _pollingGeneration;
         /// <summary>
         /// Replaced wholesale on every poll cycle; starts empty, so the first cycle sees no
         /// previous states and alarm flags begin from their defaults.
@@ -64,8 +66,8 @@ namespace MideTec.ComplexManager
         /// </summary>
         public void Stop()
         {
-            // Only clears the flag; the loop exits after finishing its current cycle, and Start
-            // may launch a second loop if called again before that.
+            // Only clears the flag; the loop exits after finishing its current cycle, also when
+            // Start launches a new loop before that.
             _isComplexManagerWorking = false;
         }
 
@@ -227,17 +229,25 @@ namespace MideTec.ComplexManager
             // Set before the task starts so a Stop issued right after Start is not overwritten by
             // the loop.
             _isComplexManagerWorking = true;
+            var pollingGeneration = ++_pollingGeneration;
             Task.Factory.StartNew(() =>
             {
-                while (_isComplexManagerWorking)
+                while (_isComplexManagerWorking && pollingGeneration == _pollingGeneration)
                 {
-                    var videoComplexes = _videoComplexProvider.SelectAll();
-                    var pollResults = _videoComplexPoller.Poll(videoComplexes);
-                    // Logging compares against the old list before it is replaced, so the order of
-                    // these three steps matters.
-                    var newState = _stateBuilder.BuildStates(_videoComplexStates, pollResults);
-                    _logger.CompareStatesAndWriteLogs(_videoComplexStates, newState);
-                    _videoComplexStates = newState;
+                    try
+                    {
+                        var videoComplexes = _videoComplexProvider.SelectAll();
+                        var pollResults = _videoComplexPoller.Poll(videoComplexes);
+                        // Logging compares against the old list before it is replaced, so the order of
+                        // these three steps matters.
+                        var newState = _stateBuilder.BuildStates(_videoComplexStates, pollResults);
+                        _logger.CompareStatesAndWriteLogs(_videoComplexStates, newState);
+                        _videoComplexStates = newState;
+                    }
+                    catch (Exception)
+                    {
+                        // A failed cycle keeps the previous states; the next cycle polls again.
+                    }
                     // The pause keeps the loop from spinning when a poll returns quickly; the real
                     // cycle length is dominated by the poll itself.
                     Thread.Sleep(100);   

@@ -40,6 +40,7 @@ namespace MideTec.ComplexManager
             var pingTask = Task.Factory.StartNew(() =>
             {
                 pingReply = ping.Send(ip, timeout);
+                ping.Dispose();
                 echoReceivedTicks = DateTime.Now.Ticks;
             });
             // Each task stamps the time it finished; MaxValue means not finished yet, so whichever
@@ -51,9 +52,9 @@ namespace MideTec.ComplexManager
                 timeoutElapsedTicks = DateTime.Now.Ticks;
             });
             Task.WaitAny(pingTask, timeoutTask);
-            // The timeout finished first, so the host is treated as unreachable even if a reply
-            // arrives later.
-            if (timeoutElapsedTicks < echoReceivedTicks)
+            // The timeout finished first, or the ping failed (no route to the host), so the host is
+            // treated as unreachable even if a reply arrives later.
+            if (pingTask.IsFaulted || timeoutElapsedTicks < echoReceivedTicks)
             {
                 return false;
             }

@@ -58,23 +58,25 @@ namespace MideTec.DataRepository
         /// </summary>
         public void Delete(int id)
         {
-            var deletedObject = _observableObjectsInfo.Where(info => info.Id == id).FirstOrDefault();
-
-            if (deletedObject == null)
-                return;
-
-            // The ids are copied into an array first, because each Delete call changes the unit
-            // list being filtered.
-            var videosIds = _context.VideoComplexRepository.SelectAll().Where(complexInfo => complexInfo.ObjectParentId == deletedObject.Id)
-                .Select(complexInfo => complexInfo.Id).ToArray();
-
-            for (var i = 0; i < videosIds.Length; i++)
-            {
-                _context.VideoComplexRepository.Delete(videosIds[i]);
-            }
-
             lock (_threadCollectionLocker)
+            {
+                var deletedObject = _observableObjectsInfo.Where(info => info.Id == id).FirstOrDefault();
+
+                if (deletedObject == null)
+                    return;
+
+                // The ids are copied into an array first, because each Delete call changes the unit
+                // list being filtered.
+                var videosIds = _context.VideoComplexRepository.SelectAll().Where(complexInfo => complexInfo.ObjectParentId == deletedObject.Id)
+                    .Select(complexInfo => complexInfo.Id).ToArray();
+
+                for (var i = 0; i < videosIds.Length; i++)
+                {
+                    _context.VideoComplexRepository.Delete(videosIds[i]);
+                }
+
                 _observableObjectsInfo.Remove(deletedObject);
+            }
         }
 
         public void Save()
@@ -85,7 +87,9 @@ namespace MideTec.DataRepository
             {
                 foreach (var info in _observableObjectsInfo)
                 {
-                    var itemData = string.Format("{0}\t{1}\n", info.Id, info.Name);
+                    // Tabs and newlines in the name are written as spaces, so each site stays one
+                    // line of two fields.
+                    var itemData = string.Format("{0}\t{1}\n", info.Id, info.Name?.Replace('\t', ' ').Replace('\n', ' '));
                     completeDataString += itemData;
                 }
 
@@ -113,24 +117,28 @@ namespace MideTec.DataRepository
         {
             // This returns a copy, so callers can enumerate it while the repository adds or
             // removes items.
-            return _observableObjectsInfo.ToList();
+            lock (_threadCollectionLocker)
+                return _observableObjectsInfo.ToList();
         }
 
         public ObservableObjectInfo SelectById(int id)
         {
-            return _observableObjectsInfo.Where(info => info.Id == id).FirstOrDefault();
+            lock (_threadCollectionLocker)
+                return _observableObjectsInfo.Where(info => info.Id == id).FirstOrDefault();
         }
 
         public void Update(ObservableObjectInfo item)
         {
-            var id = item.Id;
-            var updatedItem = _observableObjectsInfo.Where(info => info.Id == id).FirstOrDefault();
-
-            if (updatedItem == null)
-                return;
-
             lock (_threadCollectionLocker)
+            {
+                var id = item.Id;
+                var updatedItem = _observableObjectsInfo.Where(info => info.Id == id).FirstOrDefault();
+
+                if (updatedItem == null)
+                    return;
+
                 updatedItem.Name = item.Name;
+            }
         }
 
         private IEnumerable<ObservableObjectInfo> ReadAllFromFile()
@@ -167,8 +175,8 @@ namespace MideTec.DataRepository
 
             foreach (var item in items)
             {
-                // Each line needs at least two tab-separated fields; a name that contains a tab or
-                // newline would break the format on reload.
+                // Each line needs at least two tab-separated fields; Save keeps tabs and newlines
+                // out of the name.
                 var property = item.Split('\t');
 
                 var observableObjectInfo = new ObservableObjectInfo()

@@ -62,13 +62,15 @@ namespace MideTec.DataRepository
 
         public void Delete(int id)
         {
-            var deletedObject = _videoComplexesInfo.Where(info => info.Id == id).FirstOrDefault();
-
-            if (deletedObject == null)
-                return;
-
             lock (_threadCollectionLocker)
+            {
+                var deletedObject = _videoComplexesInfo.Where(info => info.Id == id).FirstOrDefault();
+
+                if (deletedObject == null)
+                    return;
+
                 _videoComplexesInfo.Remove(deletedObject);
+            }
         }
 
         public void Save()
@@ -92,9 +94,10 @@ namespace MideTec.DataRepository
 
                                 // The Synenor row has 8 columns: Id, Name, CameraIp, ControllerIp,
                                 // ObjectParentId, ControllerGateway, ControllerNetMask, ModelId.
-                                // ReadSynenorDatabase reads them in this order.
+                                // ReadSynenorDatabase reads them in this order. Tabs and newlines in
+                                // the name are written as spaces.
                                 var itemDataSynenor = string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\n",
-                                    infoCourse.Id, infoCourse.Name, infoCourse.CameraIp, infoCourse.ControllerIp, infoCourse.ObjectParentId,
+                                    infoCourse.Id, infoCourse.Name?.Replace('\t', ' ').Replace('\n', ' '), infoCourse.CameraIp, infoCourse.ControllerIp, infoCourse.ObjectParentId,
                                     infoCourse.ControllerGateway, infoCourse.ControllerNetMask, infoCourse.ModelId);
 
                                 SynenorDataString += itemDataSynenor;
@@ -108,7 +111,7 @@ namespace MideTec.DataRepository
                                 // The BSP row has 5 columns: Id, Name, CameraIp, ObjectParentId,
                                 // ModelId.
                                 var itemDataBSP = string.Format("{0}\t{1}\t{2}\t{3}\t{4}\n",
-                                    infoStud.Id, infoStud.Name, infoStud.CameraIp, infoStud.ObjectParentId, infoStud.ModelId);
+                                    infoStud.Id, infoStud.Name?.Replace('\t', ' ').Replace('\n', ' '), infoStud.CameraIp, infoStud.ObjectParentId, infoStud.ModelId);
 
                                 BSPDataString += itemDataBSP;
                             }
@@ -158,36 +161,41 @@ namespace MideTec.DataRepository
 
         public IEnumerable<VideoComplexInfo> SelectAll()
         {
-            return _videoComplexesInfo.ToList();
+            lock (_threadCollectionLocker)
+                return _videoComplexesInfo.ToList();
         }
 
         public VideoComplexInfo SelectById(int id)
         {
-            return _videoComplexesInfo.Where(complexInfo => complexInfo.Id == id).FirstOrDefault();
+            lock (_threadCollectionLocker)
+                return _videoComplexesInfo.Where(complexInfo => complexInfo.Id == id).FirstOrDefault();
         }
 
         public void Update(VideoComplexInfo item)
         {
-            var id = item.Id;
-            var updatedItem = _videoComplexesInfo.Where(info => info.Id == id).FirstOrDefault();
-
-            if (updatedItem == null)
-                return;
-
-            // An update cannot change a unit's model; a ModelId mismatch is ignored.
-            if (updatedItem.ModelId != item.ModelId)
-                return;
-
-            switch (updatedItem.ModelId)
+            lock (_threadCollectionLocker)
             {
-                case 1:
-                    //Synenor
-                    Update(updatedItem as SynenorComplexInfo, item as SynenorComplexInfo);
-                    break;
-                case 2:
-                    //BSP
-                    Update(updatedItem as BSPComplexInfo, item as BSPComplexInfo);
-                    break;
+                var id = item.Id;
+                var updatedItem = _videoComplexesInfo.Where(info => info.Id == id).FirstOrDefault();
+
+                if (updatedItem == null)
+                    return;
+
+                // An update cannot change a unit's model; a ModelId mismatch is ignored.
+                if (updatedItem.ModelId != item.ModelId)
+                    return;
+
+                switch (updatedItem.ModelId)
+                {
+                    case 1:
+                        //Synenor
+                        Update(updatedItem as SynenorComplexInfo, item as SynenorComplexInfo);
+                        break;
+                    case 2:
+                        //BSP
+                        Update(updatedItem as BSPComplexInfo, item as BSPComplexInfo);
+                        break;
+                }
             }
         }
 

@@ -91,12 +91,15 @@ namespace MideTec.LogAnalyzer
                         startOfNonOperatingTimes.Add(firstMomentOfTheDay);
                     }
 
-                    endOfNonOperatingTimes.Add(log.Date);
+                    // A repeated restore with no open loss ends nothing.
+                    if (endOfNonOperatingTimes.Count < startOfNonOperatingTimes.Count)
+                    {
+                        endOfNonOperatingTimes.Add(log.Date);
+                    }
                 }
             }
 
-            // Only the final surplus restore is dropped; a restore arriving after a closed pair
-            // still makes a negative span.
+            // With repeated restores skipped above, ends cannot outnumber starts here.
             if (endOfNonOperatingTimes.Count > startOfNonOperatingTimes.Count)
             {
                 endOfNonOperatingTimes.Remove(endOfNonOperatingTimes.Last());

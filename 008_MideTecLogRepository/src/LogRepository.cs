@@ -58,9 +58,9 @@ namespace MideTec.LogRepository
             string filePath = Path.Combine(_logPath, fileName);
             if (!File.Exists(filePath))
             {
-                // Close releases the handle from File.Create so AppendText below can open the
-                // file.
-                File.Create(filePath).Close();
+                // OpenOrCreate leaves lines that another thread has just appended; Close releases
+                // the handle so AppendText below can open the file.
+                File.Open(filePath, FileMode.OpenOrCreate).Close();
             }
 
             // The date uses the current culture's default format; the reader parses it back with
@@ -89,7 +89,7 @@ namespace MideTec.LogRepository
             string filePath = Path.Combine(_logPath, fileName);
             if (!File.Exists(filePath))
             {
-                File.Create(filePath).Close();
+                File.Open(filePath, FileMode.OpenOrCreate).Close();
             }
 
             string logMessage = string.Format("{0}\t{1}",
@@ -166,7 +166,7 @@ namespace MideTec.LogRepository
         {
             List<Log> logs = new List<Log>();
 
-            for (DateTime day = dataFrom; day <= dataTo; day = day.AddDays(1))
+            for (DateTime day = dataFrom; day.Date <= dataTo.Date; day = day.AddDays(1))
             {
                 logs = logs.Concat(GetLogsByComplex(videoComplexId, day)).ToList();
             }
@@ -199,7 +199,7 @@ namespace MideTec.LogRepository
         {
             List<Log> logs = new List<Log>();
 
-            for (DateTime day = dataFrom; day <= dataTo; day = day.AddDays(1))
+            for (DateTime day = dataFrom; day.Date <= dataTo.Date; day = day.AddDays(1))
             {
                 logs = logs.Concat(GetLogsByObject(objectId, day)).ToList();
             }

@@ -301,7 +301,8 @@ namespace JalneLio
 
             var ip = IPAddress.Parse(controllerIP);
 
-            if (_complexManager.PingHost(ip))
+            // The controller answers a ping of its own address, so only a new address is pinged.
+            if (controllerIP != ((SynenorComplexInfo)info).ControllerIp && _complexManager.PingHost(ip))
                 return new OperationResult { IsSuccess = false, Error = "Устанавливаемый IP-адрес уже занят другим устройством." };
 
             var net = new NetConfiguration { Gateway = controllerGateway, IP = controllerIP, NetMask = controllerNetMask };

@@ -28,6 +28,8 @@ namespace Devices
         public string NetMask { get; private set; } = "255.0.0.0";
         public string Gateway { get; private set; } = "127.0.0.1";
         public int CameraReloads { get; private set; }
+        /// <summary>The reply to get_net_conf in place of the settings held, when set.</summary>
+        public string NetConfig { get; set; }
 
         public void Start()
         {
@@ -60,9 +62,6 @@ namespace Devices
 
         private void Answer(string command, IPAddress sender)
         {
-            // The service binds its receiving socket only after it sends, as it would wait on a real
-            // network.
-            Thread.Sleep(30);
             if (command == "get_condition")
             {
                 Reply(State, sender, StatePort);
@@ -74,7 +73,7 @@ namespace Devices
             }
             else if (command == "get_net_conf")
             {
-                Reply(string.Format("{{\"Ip\":\"{0}\",\"Msk\":\"{1}\",\"Gw\":\"{2}\"}}", Ip, NetMask, Gateway), sender, ReplyPort);
+                Reply(NetConfig ?? string.Format("{{\"Ip\":\"{0}\",\"Msk\":\"{1}\",\"Gw\":\"{2}\"}}", Ip, NetMask, Gateway), sender, ReplyPort);
             }
             else if (command.StartsWith("set_net_conf&"))
             {

@@ -70,6 +70,21 @@ namespace JalneLio.Tests
             Assert.Equal(0.5, report.FailureCausesPercentage.NetworkProblem);
             Assert.Equal(0, report.FailureCausesPercentage.CameraLagging);
             Assert.Null(new Analyzer().Analyze(new[] { powerLoss }, 0, 1));
+
+            // A repeated restore ends no outage: 10 minutes, then 1 minute.
+            var repeatedRestores = new ComplexDailyLog
+            {
+                LogEntries = new[]
+                {
+                    log(8, 0, 0, AnalyzerMessages.CameraConnectionOffMessage),
+                    log(8, 10, 0, AnalyzerMessages.CameraConnectionOnMessage),
+                    log(8, 20, 0, AnalyzerMessages.CameraConnectionOnMessage),
+                    log(8, 30, 0, AnalyzerMessages.CameraConnectionOnMessage),
+                    log(9, 0, 0, AnalyzerMessages.CameraConnectionOffMessage),
+                    log(9, 1, 0, AnalyzerMessages.CameraConnectionOnMessage),
+                }
+            };
+            Assert.Equal(11, new Analyzer().Analyze(new[] { repeatedRestores }, 1, 1).NonOperatingTime.Total);
         }
 
         [Fact]
@@ -110,17 +125,19 @@ namespace JalneLio.Tests
         public void Repositories_keep_sites_and_complexes_of_both_models_in_encrypted_files()
         {
             var context = new DataContext(_folder);
-            var site = new ObservableObjectInfo { Name = "Site" };
+            var site = new ObservableObjectInfo { Name = "Site\nA" };
             context.ObservableObjectRepository.Create(site);
-            context.VideoComplexRepository.Create(new SynenorComplexInfo { ObjectParentId = site.Id, ModelId = 1, Name = "S", CameraIp = "10.0.0.1", ControllerIp = "10.0.0.2", ControllerNetMask = "255.0.0.0", ControllerGateway = "10.0.0.254" });
+            context.VideoComplexRepository.Create(new SynenorComplexInfo { ObjectParentId = site.Id, ModelId = 1, Name = "S\t1", CameraIp = "10.0.0.1", ControllerIp = "10.0.0.2", ControllerNetMask = "255.0.0.0", ControllerGateway = "10.0.0.254" });
             context.VideoComplexRepository.Create(new BSPComplexInfo { ObjectParentId = site.Id, ModelId = 2, Name = "B", CameraIp = "10.0.0.3" });
             context.VideoComplexRepository.Create(new BSPComplexInfo { ObjectParentId = 99, ModelId = 2, Name = "orphan", CameraIp = "10.0.0.4" });
             context.Save();
             Assert.DoesNotContain("Site", File.ReadAllText(Path.Combine(_folder, "observable_objects.dat")));
 
+            // Tabs and newlines in a name are kept as spaces.
             var reopened = new DataContext(_folder);
+            Assert.Equal("Site A", reopened.ObservableObjectRepository.SelectById(site.Id).Name);
             var complexes = reopened.VideoComplexRepository.SelectAll().ToList();
-            Assert.Equal(new[] { "S", "B" }, complexes.Select(complex => complex.Name));
+            Assert.Equal(new[] { "S 1", "B" }, complexes.Select(complex => complex.Name));
             var synenor = Assert.IsType<SynenorComplexInfo>(complexes[0]);
             Assert.Equal("10.0.0.254", synenor.ControllerGateway);
             Assert.IsType<BSPComplexInfo>(complexes[1]);

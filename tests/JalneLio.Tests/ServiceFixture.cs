@@ -22,6 +22,8 @@ namespace JalneLio.Tests
     public class ServiceFixture : IDisposable
     {
         public const string SilentHost = "10.231.0.2";
+        /// <summary>An address of a network that this machine has no route to.</summary>
+        public const string UnroutedHost = "10.232.0.2";
         private const string Namespace = "jalnelio-test";
         private readonly string _folder = NewFolder();
         private readonly Process _service;
@@ -36,6 +38,7 @@ namespace JalneLio.Tests
             Run("ip", "netns exec " + Namespace + " ip addr add " + SilentHost + "/24 dev jt1");
             Run("ip", "netns exec " + Namespace + " ip link set jt1 up");
             Run("ip", "netns exec " + Namespace + " sysctl -qw net.ipv4.icmp_echo_ignore_all=1");
+            Run("ip", "route replace unreachable 10.232.0.0/24");
 
             Controller = StartController("127.0.0.2");
             Camera = new CameraStandIn(IPAddress.Parse("127.0.0.3"));
@@ -47,6 +50,7 @@ namespace JalneLio.Tests
 
         public ControllerStandIn Controller { get; }
         public CameraStandIn Camera { get; }
+        public string Folder => _folder;
 
         public static ControllerStandIn StartController(string address)
         {
@@ -61,6 +65,7 @@ namespace JalneLio.Tests
             Controller.Stop();
             Camera.Stop();
             Run("ip", "netns del " + Namespace);
+            Run("ip", "route del unreachable 10.232.0.0/24");
         }
 
         public static string NewFolder()

@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using Xunit;
@@ -68,6 +69,13 @@ namespace JalneLio.Tests
             var noCamera = Post("complex/create/", new { objectParentId = site, name = "x", modelId = 2, cameraIp = "300.1.1.1" });
             Assert.Contains("IP адрес видеокамеры имеет неверный формат.", noCamera["errors"].Values<string>());
 
+            // A controller reply that is not JSON leaves the network settings unknown.
+            var garbled = StartController("127.0.0.9");
+            garbled.NetConfig = "not json";
+            var unparsed = CreateComplex(site, "Complexes 3", 1, "127.0.0.3", "127.0.0.9");
+            garbled.Stop();
+            Assert.Equal("", (string)Get("complex/?id=" + unparsed)["controllerNetMask"]);
+
             Assert.True((bool)Get("complex/remove/?id=" + bsp)["isSuccess"]);
             Assert.Equal(JTokenType.Null, Get("complex/?id=" + bsp).Type);
             Get("object/remove/?id=" + site);
@@ -102,6 +110,14 @@ namespace JalneLio.Tests
                 Assert.Equal("Устанавливаемый IP-адрес уже занят другим устройством.", (string)taken["errors"][0]);
                 var broadcast = Post("complex/setNetParams/", new { id = complex, ip = "10.231.0.255", mask = "255.255.255.0", gateway = "10.231.0.1" });
                 Assert.Equal("IP адрес контроллера не может быть Broadcast адресом.", (string)broadcast["errors"][0]);
+                var sameAddress = Post("complex/setNetParams/", new { id = complex, ip = "127.0.0.6", mask = "255.255.0.0", gateway = "127.0.0.1" });
+                Assert.True((bool)sameAddress["isSuccess"], sameAddress.ToString());
+                WaitFor(() => controller.NetMask == "255.255.0.0");
+
+                // An address that no route reaches answers no ping either.
+                var second = CreateComplex(site, "NetParams 2", 1, "127.0.0.3", "127.0.0.6");
+                var unrouted = Post("complex/setNetParams/", new { id = second, ip = UnroutedHost, mask = "255.255.255.0", gateway = "10.232.0.1" });
+                Assert.True((bool)unrouted["isSuccess"], unrouted.ToString());
 
                 var reply = Post("complex/setNetParams/", new { id = complex, ip = SilentHost, mask = "255.255.255.0", gateway = "10.231.0.1" });
                 Assert.True((bool)reply["isSuccess"], reply.ToString());
@@ -182,6 +198,14 @@ namespace JalneLio.Tests
                 controller.State = "not json";
                 WaitFor(() => ((JArray)Get("log/?id=" + complex + "&date=" + Today)).Count == 3);
                 Assert.Equal("Потеря соединения с контроллером. IP 127.0.0.7", (string)Get("log/?id=" + complex + "&date=" + Today)[2]["message"]);
+
+                // A cycle that fails while the log folder is gone is polled again once it is back.
+                var logFolder = Path.Combine(_fixture.Folder, "log");
+                Directory.Delete(logFolder, true);
+                controller.State = "{\"Heater\":false,\"GlassHeater\":false,\"Light\":false,\"PowerSupply\":false,\"Temperature\":60,\"CameraMode\":0}";
+                System.Threading.Thread.Sleep(1000);
+                Directory.CreateDirectory(logFolder);
+                WaitFor(() => ((JArray)Get("log/?id=" + complex + "&date=" + Today)).Count > 0);
             }
             finally
             {

@@ -15,6 +15,7 @@ namespace MideTec.ComplexManager.ComplexController
         private readonly int _localPort;
         private readonly int _controllerResponseTimeout;
         private readonly int _pingTimeout;
+        private readonly object _receiveLocker = new object();
 
         /// <summary>
         /// Конструктор
@@ -36,14 +37,12 @@ namespace MideTec.ComplexManager.ComplexController
         public NetConfiguration GetControllerNetConfig(IPAddress controllerIP)
         {
             var remoteEP = new IPEndPoint(controllerIP, _controllerPort);
-            var udpClient = new UdpClient();
 
             var getSateMessage = MessageProvider.GetGetNetConfigMessage();
-            udpClient.Send(getSateMessage, getSateMessage.Length, remoteEP);
 
-            // The reply is read on a separate socket bound to the configured local port, not on
-            // the sending client.
-            var receivedMessage = RecieveMessageFromController(remoteEP);
+            // The request is sent from the socket bound to the configured local port, which then
+            // reads the reply.
+            var receivedMessage = RecieveMessageFromController(remoteEP, getSateMessage);
             var netConfigModel = ParseNetConfig(receivedMessage);
             
             // Null covers both a timeout and a reply that is not valid JSON.
@@ -62,13 +61,11 @@ namespace MideTec.ComplexManager.ComplexController
         public bool ReloadCamera(IPAddress controllerIP)
         {
             var remoteEP = new IPEndPoint(controllerIP, _controllerPort);
-            var udpClient = new UdpClient();
 
             var getSateMessage = MessageProvider.GetRestartCameraMessage();
-            udpClient.Send(getSateMessage, getSateMessage.Length, remoteEP);
 
             // Null on timeout never equals the confirmation, so a silent controller yields false.
-            if (RecieveMessageFromController(remoteEP) == MessageProvider.GetConfirmationMessage())
+            if (RecieveMessageFromController(remoteEP, getSateMessage) == MessageProvider.GetConfirmationMessage())
             {
                 return true;
             }
@@ -90,6 +87,7 @@ namespace MideTec.ComplexManager.ComplexController
             // controller applied the settings.
             var getSateMessage = MessageProvider.GetSetNetConfigMessage(config.IP, config.NetMask, config.Gateway);
             udpClient.Send(getSateMessage, getSateMessage.Length, remoteEP);
+            udpClient.Close();
         }
 
         /// <summary>
@@ -100,12 +98,10 @@ namespace MideTec.ComplexManager.ComplexController
         public bool Echo(IPAddress controllerIP)
         {
             var remoteEP = new IPEndPoint(controllerIP, _controllerPort);
-            var udpClient = new UdpClient();
 
             var getSateMessage = MessageProvider.GetSystemEchoCommand();
-            udpClient.Send(getSateMessage, getSateMessage.Length, remoteEP);
 
-            if (RecieveMessageFromController(remoteEP) == MessageProvider.GetConfirmationMessage())
+            if (RecieveMessageFromController(remoteEP, getSateMessage) == MessageProvider.GetConfirmationMessage())
             {
                 return true;
             }
@@ -113,27 +109,34 @@ namespace MideTec.ComplexManager.ComplexController
         }
 
         /// <summary>
-        /// Производит получение сообщения от контроллера комплекса ВК (функция дожидается получения
-        /// сообщения в течении времени, установленного параметром ControllerResponseTimeout)
+        /// Отправляет сообщение контроллеру комплекса ВК и производит получение ответа (функция
+        /// дожидается получения сообщения в течении времени, установленного параметром ControllerResponseTimeout)
         /// </summary>
         /// <param name="controllerIPEndPoint">IPEndPoint контроллера</param>
+        /// <param name="message">Сообщение контроллеру</param>
         /// <returns>Сообщение в виде строки</returns>
-        private string RecieveMessageFromController(IPEndPoint controllerIPEndPoint)
+        private string RecieveMessageFromController(IPEndPoint controllerIPEndPoint, byte[] message)
         {
-            // Binding a fixed local port with ReuseAddress lets concurrent requests share the
-            // port, but then a reply may be picked up by a different waiting call.
+            // Requests share the fixed local port one at a time, so each reply reaches the call
+            // that waits for it; the port is bound before the request is sent.
             var localEP = new IPEndPoint(IPAddress.Any, _localPort);
+            lock (_receiveLocker)
             using (var receiver = new UdpClient())
             {
                 receiver.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 receiver.Client.Bind(localEP);
                 receiver.Client.ReceiveTimeout = _controllerResponseTimeout;
+                receiver.Send(message, message.Length, controllerIPEndPoint);
                 byte[] receivedState = null;
                 try
                 {
-                    // Receive overwrites the endpoint with the actual sender, and any datagram on
-                    // the port is accepted, not only one from this controller.
-                    receivedState = receiver.Receive(ref controllerIPEndPoint);
+                    // Datagrams from other hosts on the port are skipped.
+                    var senderEP = new IPEndPoint(IPAddress.Any, 0);
+                    do
+                    {
+                        receivedState = receiver.Receive(ref senderEP);
+                    }
+                    while (!senderEP.Address.Equals(controllerIPEndPoint.Address));
                 }
                 catch (SocketException)
                 {
@@ -164,11 +167,10 @@ namespace MideTec.ComplexManager.ComplexController
             NetConfigurationModel netConfig = null;
             try
             {
-                // Only JsonSerializationException is caught; malformed JSON raising
-                // JsonReaderException still propagates.
+                // JsonException covers both malformed JSON and a reply that does not fit the model.
                 netConfig = JsonConvert.DeserializeObject<NetConfigurationModel>(netConfigJson);
             }
-            catch (JsonSerializationException)
+            catch (JsonException)
             {
                 return null;
             }
