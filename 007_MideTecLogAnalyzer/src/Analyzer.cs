@@ -99,12 +99,6 @@ namespace MideTec.LogAnalyzer
                 }
             }
 
-            // With repeated restores skipped above, ends cannot outnumber starts here.
-            if (endOfNonOperatingTimes.Count > startOfNonOperatingTimes.Count)
-            {
-                endOfNonOperatingTimes.Remove(endOfNonOperatingTimes.Last());
-            }
-
             // An open outage ends now when it started today, otherwise at 23:59:59 of that day;
             // only one missing end is added.
             if (endOfNonOperatingTimes.Count != startOfNonOperatingTimes.Count)
