@@ -115,7 +115,7 @@ namespace MideTec.ClientManager
                 // Если неверный формат объекта
                 catch (JsonSerializationException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -126,7 +126,7 @@ namespace MideTec.ClientManager
                 // Если пустая или отсутсвует обязательная часть объекта
                 catch (JsonReaderException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -139,7 +139,7 @@ namespace MideTec.ClientManager
                 ValidationResult validationResult = inputObject.Validate();
                 if (!validationResult.IsValid)
                 {
-                    Сonfirmation confirmation = new Сonfirmation
+                    Confirmation confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = validationResult.Errors
@@ -154,7 +154,7 @@ namespace MideTec.ClientManager
                 };
                 // Создание объекта в БД
                 _observableObjectProvider.Create(observableObject);
-                Сonfirmation ok = new Сonfirmation
+                Confirmation ok = new Confirmation
                 {
                     IsSuccess = true
                 };
@@ -169,18 +169,18 @@ namespace MideTec.ClientManager
                     // Если объект успешно удален
                     if (_observableObjectProvider.Remove(id))
                     {
-                        var ok = new Сonfirmation { IsSuccess = true };
+                        var ok = new Confirmation { IsSuccess = true };
                         response.SendJson(JsonCamelCase(ok));
                     }
                     else
                     {
-                        var bad = new Сonfirmation { IsSuccess = false, Errors = new List<string> { "Не удалось удалить объект." } };
+                        var bad = new Confirmation { IsSuccess = false, Errors = new List<string> { "Не удалось удалить объект." } };
                         response.SendJson(JsonCamelCase(bad));
                     }
                 }
                 else
                 {
-                    var bad = new Сonfirmation { IsSuccess = false, Errors = new List<string> { "Не указан параметр id." } };
+                    var bad = new Confirmation { IsSuccess = false, Errors = new List<string> { "Не указан параметр id." } };
                     response.SendJson(JsonCamelCase(bad));
                 }
             });
@@ -201,7 +201,7 @@ namespace MideTec.ClientManager
                 // Если неверный формат объекта
                 catch (JsonSerializationException)
                 {
-                    Сonfirmation bad = new Сonfirmation
+                    Confirmation bad = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта" }
@@ -212,7 +212,7 @@ namespace MideTec.ClientManager
                 // Если пустая или отсутсвует обязательная часть объекта
                 catch (JsonReaderException)
                 {
-                    Сonfirmation bad = new Сonfirmation
+                    Confirmation bad = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -225,7 +225,7 @@ namespace MideTec.ClientManager
                 ValidationResult validationResult = inputObject.Validate();
                 if (!validationResult.IsValid)
                 {
-                    Сonfirmation confirmation = new Сonfirmation
+                    Confirmation confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = validationResult.Errors
@@ -241,7 +241,7 @@ namespace MideTec.ClientManager
                 };
                 if (_observableObjectProvider.Update(observableObject))
                 {
-                    Сonfirmation ok = new Сonfirmation
+                    Confirmation ok = new Confirmation
                     {
                         IsSuccess = true
                     };
@@ -249,7 +249,7 @@ namespace MideTec.ClientManager
                 }
                 else
                 {
-                    Сonfirmation bad = new Сonfirmation
+                    Confirmation bad = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Не удалось обновить объект" }
@@ -295,18 +295,18 @@ namespace MideTec.ClientManager
                     // Если видеокомплекс успешно удален
                     if (_videoComplexProvider.Remove(id))
                     {
-                        var ok = new Сonfirmation { IsSuccess = true };
+                        var ok = new Confirmation { IsSuccess = true };
                         response.SendJson(JsonCamelCase(ok));
                     }
                     else
                     {
-                        var bad = new Сonfirmation { IsSuccess = false, Errors = new List<string> { "Не удалось удалить видеокомплекс" } };
+                        var bad = new Confirmation { IsSuccess = false, Errors = new List<string> { "Не удалось удалить видеокомплекс" } };
                         response.SendJson(JsonCamelCase(bad));
                     }
                 }
                 else
                 {
-                    var bad = new Сonfirmation { IsSuccess = false, Errors = new List<string> { "Не указан параметр id" } };
+                    var bad = new Confirmation { IsSuccess = false, Errors = new List<string> { "Не указан параметр id" } };
                     response.SendJson(JsonCamelCase(bad));
                 }
             });
@@ -327,7 +327,7 @@ namespace MideTec.ClientManager
                 // Если неверный формат объекта
                 catch (JsonSerializationException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -338,7 +338,7 @@ namespace MideTec.ClientManager
                 // Если пустая или отсутсвует обязательная часть объекта
                 catch (JsonReaderException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -371,7 +371,7 @@ namespace MideTec.ClientManager
 
                 if (!validationResult.IsValid)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = validationResult.Errors
@@ -407,7 +407,7 @@ namespace MideTec.ClientManager
                 
                 if (_videoComplexProvider.Create(videoComplex))
                 {
-                    var ok = new Сonfirmation
+                    var ok = new Confirmation
                     {
                         IsSuccess = true
                     };
@@ -415,7 +415,7 @@ namespace MideTec.ClientManager
                 }
                 else
                 {
-                    var bad = new Сonfirmation
+                    var bad = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string>
@@ -443,7 +443,7 @@ namespace MideTec.ClientManager
                 // Если неверный формат объекта
                 catch (JsonSerializationException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -454,7 +454,7 @@ namespace MideTec.ClientManager
                 // Если пустая или отсутсвует обязательная часть объекта
                 catch (JsonReaderException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -469,7 +469,7 @@ namespace MideTec.ClientManager
                 ValidationResult validationResult = inputObject.Validate();
                 if (!validationResult.IsValid)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = validationResult.Errors
@@ -507,7 +507,7 @@ namespace MideTec.ClientManager
 
                 if (_videoComplexProvider.Update(videoComplex))
                 {
-                    var ok = new Сonfirmation
+                    var ok = new Confirmation
                     {
                         IsSuccess = true
                     };
@@ -515,7 +515,7 @@ namespace MideTec.ClientManager
                 }
                 else
                 {
-                    var bad = new Сonfirmation
+                    var bad = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string>
@@ -536,7 +536,7 @@ namespace MideTec.ClientManager
                     var result = _videoComplexController.ReloadCamera(id);
                     if (!result)
                     {
-                        var badConfirmation = new Сonfirmation
+                        var badConfirmation = new Confirmation
                         {
                             IsSuccess = result,
                             Errors = new List<string> { "Не удалось перезагрузить камеру." }
@@ -545,7 +545,7 @@ namespace MideTec.ClientManager
                     }
                     else
                     {
-                        var okConfirmation = new Сonfirmation
+                        var okConfirmation = new Confirmation
                         {
                             IsSuccess = result,
                             Errors = new List<string> { "Камера перезагружена." }
@@ -556,7 +556,7 @@ namespace MideTec.ClientManager
                 // Если id указан, но в неверном формате, вернуть  ошибку
                 else
                 {
-                    var badConfirmation = new Сonfirmation
+                    var badConfirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Не указан id видеокомплекса." }
@@ -581,7 +581,7 @@ namespace MideTec.ClientManager
                 // Если неверный формат объекта
                 catch (JsonSerializationException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта" }
@@ -592,7 +592,7 @@ namespace MideTec.ClientManager
                 // Если пустая или отсутсвует обязательная часть объекта
                 catch (JsonReaderException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -608,7 +608,7 @@ namespace MideTec.ClientManager
                 ValidationResult validationResult = inputParameters.Validate();
                 if (!validationResult.IsValid)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = validationResult.Errors
@@ -620,7 +620,7 @@ namespace MideTec.ClientManager
                 var controllerResult = _videoComplexController.SetControllerNetParameters(inputParameters.Id, inputParameters.Ip ,inputParameters.Mask, inputParameters.Gateway);
                 if (controllerResult.IsSuccess)
                 {
-                    var ok = new Сonfirmation
+                    var ok = new Confirmation
                     {
                         IsSuccess = true
                     };
@@ -628,7 +628,7 @@ namespace MideTec.ClientManager
                 }
                 else
                 {
-                    var bad = new Сonfirmation
+                    var bad = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string>
@@ -655,7 +655,7 @@ namespace MideTec.ClientManager
                     var result = _videoComplexController.ScreenWiper(id);
                     if (!result.IsSuccess)
                     {
-                        var badConfirmation = new Сonfirmation
+                        var badConfirmation = new Confirmation
                         {
                             IsSuccess = false,
                             Errors = new List<string> { result.Error }
@@ -664,7 +664,7 @@ namespace MideTec.ClientManager
                     }
                     else
                     {
-                        var okConfirmation = new Сonfirmation
+                        var okConfirmation = new Confirmation
                         {
                             IsSuccess = true,
                             Errors = new List<string> { "Стеклоочиститель включен." }
@@ -675,7 +675,7 @@ namespace MideTec.ClientManager
                 // Если id указан, но в неверном формате, вернуть  ошибку
                 else
                 {
-                    var badConfirmation = new Сonfirmation
+                    var badConfirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Не указан id видеокомплекса." }
@@ -699,7 +699,7 @@ namespace MideTec.ClientManager
                 // Если неверный формат объекта
                 catch (JsonSerializationException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта" }
@@ -710,7 +710,7 @@ namespace MideTec.ClientManager
                 // Если пустая или отсутсвует обязательная часть объекта
                 catch (JsonReaderException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -722,7 +722,7 @@ namespace MideTec.ClientManager
                 ValidationResult validationResult = inputParameters.Validate();
                 if (!validationResult.IsValid)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = validationResult.Errors
@@ -734,7 +734,7 @@ namespace MideTec.ClientManager
                 var controllerResult = _videoComplexController.SwitchLight(inputParameters.Id.Value, inputParameters.LightOn.Value);
                 if (controllerResult.IsSuccess)
                 {
-                    var ok = new Сonfirmation
+                    var ok = new Confirmation
                     {
                         IsSuccess = true
                     };
@@ -742,7 +742,7 @@ namespace MideTec.ClientManager
                 }
                 else
                 {
-                    var bad = new Сonfirmation
+                    var bad = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string>
@@ -769,7 +769,7 @@ namespace MideTec.ClientManager
                 // Если неверный формат объекта
                 catch (JsonSerializationException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта" }
@@ -780,7 +780,7 @@ namespace MideTec.ClientManager
                 // Если пустая или отсутсвует обязательная часть объекта
                 catch (JsonReaderException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат объекта." }
@@ -792,7 +792,7 @@ namespace MideTec.ClientManager
                 ValidationResult validationResult = inputParameters.Validate();
                 if (!validationResult.IsValid)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = validationResult.Errors
@@ -804,7 +804,7 @@ namespace MideTec.ClientManager
                 var controllerResult = _videoComplexController.CameraMode(inputParameters.Id.Value, (BSPCameraMode)inputParameters.cameraMode.Value);
                 if (controllerResult.IsSuccess)
                 {
-                    var ok = new Сonfirmation
+                    var ok = new Confirmation
                     {
                         IsSuccess = true
                     };
@@ -812,7 +812,7 @@ namespace MideTec.ClientManager
                 }
                 else
                 {
-                    var bad = new Сonfirmation
+                    var bad = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string>
@@ -905,7 +905,7 @@ namespace MideTec.ClientManager
                 }
                 else
                 {
-                    var badConfirmation = new Сonfirmation
+                    var badConfirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Переданы неверные параметры" }
@@ -1105,7 +1105,7 @@ namespace MideTec.ClientManager
                 }
                 catch (JsonSerializationException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат данных." }
@@ -1115,7 +1115,7 @@ namespace MideTec.ClientManager
                 }
                 catch (JsonReaderException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат данных." }
@@ -1128,7 +1128,7 @@ namespace MideTec.ClientManager
                 ValidationResult validationResult = serverConfig.Validate();
                 if (!validationResult.IsValid)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = validationResult.Errors
@@ -1146,7 +1146,7 @@ namespace MideTec.ClientManager
                 };
                 
                 _serviceConfigProvider.SetServiceConfig(serviceConfig);
-                var ok = new Сonfirmation
+                var ok = new Confirmation
                 {
                     IsSuccess = true
                 };
@@ -1167,7 +1167,7 @@ namespace MideTec.ClientManager
                 }
                 catch (JsonSerializationException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат данных." }
@@ -1177,7 +1177,7 @@ namespace MideTec.ClientManager
                 }
                 catch (JsonReaderException)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Неверный формат данных." }
@@ -1189,7 +1189,7 @@ namespace MideTec.ClientManager
                 // Проверка совпадения текущего пароля
                 if (_serviceConfigProvider.GetAdminPassword() != setAdminPasswordModel.CurrentPassword)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = new List<string> { "Введен неверный текущий пароль" }
@@ -1201,7 +1201,7 @@ namespace MideTec.ClientManager
                 ValidationResult validationResult = setAdminPasswordModel.Validate();
                 if (!validationResult.IsValid)
                 {
-                    var confirmation = new Сonfirmation
+                    var confirmation = new Confirmation
                     {
                         IsSuccess = false,
                         Errors = validationResult.Errors
@@ -1212,7 +1212,7 @@ namespace MideTec.ClientManager
 
                 // Смена пароля
                 _serviceConfigProvider.SetAdminPassword(setAdminPasswordModel.NewPassword);
-                var ok = new Сonfirmation
+                var ok = new Confirmation
                 {
                     IsSuccess = true
                 };

@@ -7,7 +7,7 @@ namespace MideTec.ClientManager.ApiModels
     /// <summary>
     /// Outcome reply holding a success flag and error messages.
     /// </summary>
-    public class Сonfirmation
+    public class Confirmation
     {
         public Boolean IsSuccess { set; get; }
         public List<String> Errors { set; get; }
