@@ -212,7 +212,7 @@ namespace JalneLio
             if (!isExist) return false;
             if (!isTypeMatch) return false;
 
-            if (videoComplexInfo.ModelId == 1)
+            if (videoComplexInfo.ModelId == (int)VideoComplexModels.Synenor)
             {
                 var pc = videoComplexInfo as SynenorComplexInfo;
                 var net = _complexManager.GetControllerNetConfig(IPAddress.Parse(pc.ControllerIp));
@@ -238,7 +238,7 @@ namespace JalneLio
                 return false;
             }
 
-            if (videoComplexInfo.ModelId == 1)
+            if (videoComplexInfo.ModelId == (int)VideoComplexModels.Synenor)
             {
                 var pc = videoComplexInfo as SynenorComplexInfo;
                 var net = _complexManager.GetControllerNetConfig(IPAddress.Parse(pc.ControllerIp));
@@ -258,8 +258,8 @@ namespace JalneLio
         {
             return new List<VideoComplexModel>
             {
-                new VideoComplexModel{Id=1, ModelName = "УСВК-0-220"},
-                new VideoComplexModel{Id=2, ModelName = "УПВК-0-220"}
+                new VideoComplexModel{Id=(int)VideoComplexModels.Synenor, ModelName = "УСВК-0-220"},
+                new VideoComplexModel{Id=(int)VideoComplexModels.BSP, ModelName = "УПВК-0-220"}
             }.ToList();
         }
 
@@ -293,7 +293,7 @@ namespace JalneLio
             if (info == null)
                 return new OperationResult { IsSuccess = false, Error = "Указан несуществующий видеокомплекс." };
 
-            if (info.ModelId != 1)
+            if (info.ModelId != (int)VideoComplexModels.Synenor)
                 return new OperationResult { IsSuccess = false, Error = "Неверная модель видеокомплекса." };
 
             if (!_complexManager.Echo(info.Id))
@@ -322,7 +322,7 @@ namespace JalneLio
             var info = _dataContext.VideoComplexRepository.SelectById(videoComplexId);
             if (info == null)
                 return new OperationResult { IsSuccess = false, Error = "Указан несуществующий видеокомплекс." };
-            if (info.ModelId != 2)
+            if (info.ModelId != (int)VideoComplexModels.BSP)
                 return new OperationResult { IsSuccess = false, Error = "Данная модель не имеет стеклоочистителя." };
 
             var result = _complexManager.ScreenWiper(info.CameraIp);
@@ -337,7 +337,7 @@ namespace JalneLio
             var info = _dataContext.VideoComplexRepository.SelectById(videoComplexId);
             if (info == null)
                 return new OperationResult { IsSuccess = false, Error = "Указан несуществующий видеокомплекс." };
-            if (info.ModelId != 2)
+            if (info.ModelId != (int)VideoComplexModels.BSP)
                 return new OperationResult { IsSuccess = false, Error = "Данная модель не поддерживает эту команду." };
 
             var result = _complexManager.SwitchLight(info.CameraIp, lightOn);
@@ -352,7 +352,7 @@ namespace JalneLio
             var info = _dataContext.VideoComplexRepository.SelectById(videoComplexId);
             if (info == null)
                 return new OperationResult { IsSuccess = false, Error = "Указан несуществующий видеокомплекс." };
-            if (info.ModelId != 2)
+            if (info.ModelId != (int)VideoComplexModels.BSP)
                 return new OperationResult { IsSuccess = false, Error = "Данная модель не поддерживает эту команду." };
 
             var result = _complexManager.SwitchMode(info.CameraIp, cameraMode);
@@ -367,11 +367,11 @@ namespace JalneLio
 
         void ILogProvider.CreateLog(VideoComplexInfo videoComplexInfo, LogType logType)
         {
-            if (videoComplexInfo.ModelId == 1)
+            if (videoComplexInfo.ModelId == (int)VideoComplexModels.Synenor)
             {
                 _logRepository.CreateLog(videoComplexInfo as SynenorComplexInfo, DateTime.Now, logType);
             }
-            if (videoComplexInfo.ModelId == 2)
+            if (videoComplexInfo.ModelId == (int)VideoComplexModels.BSP)
             {
                 _logRepository.CreateLog(videoComplexInfo as BSPComplexInfo, DateTime.Now, logType);
             }

@@ -92,14 +92,14 @@ namespace MideTec.ComplexManager
             // ModelId 1 is handled through the controller over UDP and ModelId 2 through the
             // camera over HTTP; any other model returns false. SelectById returning null is not
             // checked here.
-            if (complex.ModelId == 1)
+            if (complex.ModelId == (int)VideoComplexModels.Synenor)
             {
                 // The cast assumes every ModelId 1 complex is an SynenorComplexInfo;
                 // IPAddress.Parse throws on a malformed address.
                 var controllerIP = IPAddress.Parse(((SynenorComplexInfo)complex).ControllerIp);
                 return _videoComplexController.ReloadCamera(controllerIP);
             }
-            else if (complex.ModelId == 2)
+            else if (complex.ModelId == (int)VideoComplexModels.BSP)
             {
                 var cameraIP = IPAddress.Parse(complex.CameraIp);
                 return _videoComplexController.ReloadBSPCamera(cameraIP);
@@ -118,7 +118,7 @@ namespace MideTec.ComplexManager
             var complex = _videoComplexProvider.SelectById(videoComplexId);
             // Only ModelId 1 complexes have a controller to configure; other models are silently
             // ignored.
-            if (complex.ModelId == 1)
+            if (complex.ModelId == (int)VideoComplexModels.Synenor)
             {
                 _videoComplexController.SetControllerNetConfig(IPAddress.Parse(((SynenorComplexInfo)complex).ControllerIp), controllerNetConfig);
             }
@@ -203,7 +203,7 @@ namespace MideTec.ComplexManager
         {
             var complex = _videoComplexProvider.SelectById(videoComplexId);
             // UDP echo is only defined for ModelId 1 controllers; other models report unreachable.
-            if (complex.ModelId == 1)
+            if (complex.ModelId == (int)VideoComplexModels.Synenor)
             {
                 var controllerIP = IPAddress.Parse(((SynenorComplexInfo)complex).ControllerIp);
                 return _videoComplexController.Echo(controllerIP);

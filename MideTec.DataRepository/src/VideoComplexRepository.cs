@@ -1,4 +1,5 @@
 using System;
+using MideTec.BusinessLogic.Enums;
 using MideTec.BusinessLogic.Interfaces;
 using MideTec.BusinessLogic.Models;
 using System.Linq;
@@ -87,8 +88,7 @@ namespace MideTec.DataRepository
                     // reload below.
                     switch (info.ModelId)
                     {
-                        case 1:
-                            //Synenor
+                        case (int)VideoComplexModels.Synenor:
                             {
                                 var infoCourse = info as SynenorComplexInfo;
 
@@ -103,8 +103,7 @@ namespace MideTec.DataRepository
                                 SynenorDataString += itemDataSynenor;
                             }
                             break;
-                        case 2:
-                            //BSP
+                        case (int)VideoComplexModels.BSP:
                             {
                                 var infoStud = info as BSPComplexInfo;
 
@@ -187,12 +186,10 @@ namespace MideTec.DataRepository
 
                 switch (updatedItem.ModelId)
                 {
-                    case 1:
-                        //Synenor
+                    case (int)VideoComplexModels.Synenor:
                         Update(updatedItem as SynenorComplexInfo, item as SynenorComplexInfo);
                         break;
-                    case 2:
-                        //BSP
+                    case (int)VideoComplexModels.BSP:
                         Update(updatedItem as BSPComplexInfo, item as BSPComplexInfo);
                         break;
                 }
@@ -286,7 +283,7 @@ namespace MideTec.DataRepository
                     ObjectParentId = Convert.ToInt32(property[4]),
                     ControllerGateway = property[5],
                     ControllerNetMask = property[6],
-                    ModelId = 1,
+                    ModelId = (int)VideoComplexModels.Synenor,
                 };
 
                 listObservableObjectInfo.Add(observableObjectInfo);

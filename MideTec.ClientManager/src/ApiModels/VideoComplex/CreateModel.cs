@@ -1,4 +1,5 @@
 using System;
+using MideTec.BusinessLogic.Enums;
 using MideTec.ClientManager.NetExtension;
 using MideTec.ClientManager.Extensions;
 using MideTec.ClientManager.Validation;
@@ -56,7 +57,7 @@ namespace MideTec.ClientManager.ApiModels.VideoComplex
 
             // With no model, ModelId is null, so the controller IP is still checked and reports
             // its own error as well.
-            if (ModelId == 1 || ModelId == null)
+            if (ModelId == (int)VideoComplexModels.Synenor || ModelId == null)
             {
                 var ipControllerValid = net.ValidateIPv4Format(ControllerIp);
                 if (!ipControllerValid)

@@ -1,4 +1,5 @@
 using System;
+using MideTec.BusinessLogic.Enums;
 using MideTec.ClientManager.NetExtension;
 using MideTec.ClientManager.Extensions;
 using MideTec.ClientManager.Validation;
@@ -51,7 +52,7 @@ namespace MideTec.ClientManager.ApiModels.VideoComplex
 
             // The controller IP is needed only for model 1; a null model is also checked and
             // already has an error.
-            if (ModelId == 1 || ModelId == null)
+            if (ModelId == (int)VideoComplexModels.Synenor || ModelId == null)
             {
                 var ipControllerValid = net.ValidateIPv4Format(ControllerIp);
                 if (!ipControllerValid)
