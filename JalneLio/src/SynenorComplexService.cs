@@ -214,13 +214,13 @@ namespace JalneLio
 
             if (videoComplexInfo.ModelId == (int)VideoComplexModels.Synenor)
             {
-                var pc = videoComplexInfo as SynenorComplexInfo;
-                var net = _complexManager.GetControllerNetConfig(IPAddress.Parse(pc.ControllerIp));
+                var synenorInfo = videoComplexInfo as SynenorComplexInfo;
+                var net = _complexManager.GetControllerNetConfig(IPAddress.Parse(synenorInfo.ControllerIp));
                 if (net != null)
                 {
-                    pc.ControllerNetMask = net.NetMask;
-                    pc.ControllerGateway = net.Gateway;
-                    pc.ControllerIp = net.IP;
+                    synenorInfo.ControllerNetMask = net.NetMask;
+                    synenorInfo.ControllerGateway = net.Gateway;
+                    synenorInfo.ControllerIp = net.IP;
                 }
             }
 
@@ -240,13 +240,13 @@ namespace JalneLio
 
             if (videoComplexInfo.ModelId == (int)VideoComplexModels.Synenor)
             {
-                var pc = videoComplexInfo as SynenorComplexInfo;
-                var net = _complexManager.GetControllerNetConfig(IPAddress.Parse(pc.ControllerIp));
+                var synenorInfo = videoComplexInfo as SynenorComplexInfo;
+                var net = _complexManager.GetControllerNetConfig(IPAddress.Parse(synenorInfo.ControllerIp));
                 if (net != null)
                 {
-                    pc.ControllerNetMask = net.NetMask;
-                    pc.ControllerGateway = net.Gateway;
-                    pc.ControllerIp = net.IP;
+                    synenorInfo.ControllerNetMask = net.NetMask;
+                    synenorInfo.ControllerGateway = net.Gateway;
+                    synenorInfo.ControllerIp = net.IP;
                 }
             }
             _dataContext.VideoComplexRepository.Create(videoComplexInfo);
@@ -281,9 +281,9 @@ namespace JalneLio
 
         bool IVideoComplexController.ReloadCamera(int videoComplexId)
         {
-            var vc = _dataContext.VideoComplexRepository.SelectById(videoComplexId);
+            var videoComplex = _dataContext.VideoComplexRepository.SelectById(videoComplexId);
             
-            if (vc == null) return false;
+            if (videoComplex == null) return false;
             return _complexManager.ReloadCamera(videoComplexId);
         }
 

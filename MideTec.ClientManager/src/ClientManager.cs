@@ -979,9 +979,9 @@ namespace MideTec.ClientManager
                 }
 
                 var analyzer = new Analyzer();
-                var totalObservableObjects = (analyticsParameters.DateTo - analyticsParameters.DateFrom).Days + 1;
+                var totalDays = (analyticsParameters.DateTo - analyticsParameters.DateFrom).Days + 1;
                 var totalComplexes = complexIds.Count();
-                var report = analyzer.Analyze(dailyLogs, totalComplexes, totalObservableObjects);
+                var report = analyzer.Analyze(dailyLogs, totalComplexes, totalDays);
 
                 response.SendJson(JsonCamelCase(report));
             });

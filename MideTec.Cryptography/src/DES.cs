@@ -2,7 +2,7 @@ namespace MideTec.Cryptography.DES {
     /// <summary> 
     /// Provides static methods to validate Length of Keys and Ivs 
     /// </summary>
-    internal class Validater {
+    internal class Validator {
         /// <summary> 
         /// Validate a Array of bytes 
         /// </summary> 

@@ -36,13 +36,13 @@ namespace MideTec.DataRepository
                     {
                         byte[] data = new byte[fs.Length];
                         fs.Read(data, 0, data.Length);
-                        string dencryptValue = _decrypter.Decrypt(data);
+                        string decryptedValue = _decrypter.Decrypt(data);
 
-                        if (!string.IsNullOrEmpty(dencryptValue))
+                        if (!string.IsNullOrEmpty(decryptedValue))
                         {
                             // A missing, empty or unparseable value leaves id at 0, so the first
                             // value issued is 1.
-                            int.TryParse(dencryptValue, out id);
+                            int.TryParse(decryptedValue, out id);
                         }
                     }
                 }

@@ -49,7 +49,7 @@ namespace MideTec.DataRepository
         {
             // A unit is only added if its parent site exists; otherwise the call returns silently
             // and the item's Id is left unchanged.
-            var objectParents = _context.ObservableObjectRepository.SelectAll().Where(onjectInfo => onjectInfo.Id == item.ObjectParentId);
+            var objectParents = _context.ObservableObjectRepository.SelectAll().Where(objectInfo => objectInfo.Id == item.ObjectParentId);
 
             if (objectParents.Count() == 0)
                 return;
@@ -90,27 +90,27 @@ namespace MideTec.DataRepository
                     {
                         case (int)VideoComplexModels.Synenor:
                             {
-                                var infoCourse = info as SynenorComplexInfo;
+                                var synenorInfo = info as SynenorComplexInfo;
 
                                 // The Synenor row has 8 columns: Id, Name, CameraIp, ControllerIp,
                                 // ObjectParentId, ControllerGateway, ControllerNetMask, ModelId.
                                 // ReadSynenorDatabase reads them in this order. Tabs and newlines in
                                 // the name are written as spaces.
                                 var itemDataSynenor = string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\n",
-                                    infoCourse.Id, infoCourse.Name?.Replace('\t', ' ').Replace('\n', ' '), infoCourse.CameraIp, infoCourse.ControllerIp, infoCourse.ObjectParentId,
-                                    infoCourse.ControllerGateway, infoCourse.ControllerNetMask, infoCourse.ModelId);
+                                    synenorInfo.Id, synenorInfo.Name?.Replace('\t', ' ').Replace('\n', ' '), synenorInfo.CameraIp, synenorInfo.ControllerIp, synenorInfo.ObjectParentId,
+                                    synenorInfo.ControllerGateway, synenorInfo.ControllerNetMask, synenorInfo.ModelId);
 
                                 SynenorDataString += itemDataSynenor;
                             }
                             break;
                         case (int)VideoComplexModels.BSP:
                             {
-                                var infoStud = info as BSPComplexInfo;
+                                var bspInfo = info as BSPComplexInfo;
 
                                 // The BSP row has 5 columns: Id, Name, CameraIp, ObjectParentId,
                                 // ModelId.
                                 var itemDataBSP = string.Format("{0}\t{1}\t{2}\t{3}\t{4}\n",
-                                    infoStud.Id, infoStud.Name?.Replace('\t', ' ').Replace('\n', ' '), infoStud.CameraIp, infoStud.ObjectParentId, infoStud.ModelId);
+                                    bspInfo.Id, bspInfo.Name?.Replace('\t', ' ').Replace('\n', ' '), bspInfo.CameraIp, bspInfo.ObjectParentId, bspInfo.ModelId);
 
                                 BSPDataString += itemDataBSP;
                             }
@@ -266,7 +266,7 @@ namespace MideTec.DataRepository
 
             var items = decryptedData.Split('\n');
 
-            var listObservableObjectInfo = new List<VideoComplexInfo>();
+            var listVideoComplexInfo = new List<VideoComplexInfo>();
 
             foreach (var item in items)
             {
@@ -274,7 +274,7 @@ namespace MideTec.DataRepository
                 // the model is fixed to 1 by which file the row came from.
                 var property = item.Split('\t');
 
-                var observableObjectInfo = new SynenorComplexInfo()
+                var videoComplexInfo = new SynenorComplexInfo()
                 {
                     Id = Convert.ToInt32(property[0]),
                     Name = property[1],
@@ -286,10 +286,10 @@ namespace MideTec.DataRepository
                     ModelId = (int)VideoComplexModels.Synenor,
                 };
 
-                listObservableObjectInfo.Add(observableObjectInfo);
+                listVideoComplexInfo.Add(videoComplexInfo);
             }
 
-            return listObservableObjectInfo;
+            return listVideoComplexInfo;
         }
 
         private List<VideoComplexInfo> ReadBSPDatabase()
@@ -324,7 +324,7 @@ namespace MideTec.DataRepository
 
             var items = decryptedData.Split('\n');
 
-            var listObservableObjectInfo = new List<VideoComplexInfo>();
+            var listVideoComplexInfo = new List<VideoComplexInfo>();
 
             foreach (var item in items)
             {
@@ -332,7 +332,7 @@ namespace MideTec.DataRepository
                 // what decides how the row is saved next time.
                 var property = item.Split('\t');
 
-                var observableObjectInfo = new BSPComplexInfo()
+                var videoComplexInfo = new BSPComplexInfo()
                 {
                     Id = Convert.ToInt32(property[0]),
                     Name = property[1],
@@ -341,10 +341,10 @@ namespace MideTec.DataRepository
                     ModelId = Convert.ToInt32(property[4]),
                 };
 
-                listObservableObjectInfo.Add(observableObjectInfo);
+                listVideoComplexInfo.Add(videoComplexInfo);
             }
 
-            return listObservableObjectInfo;
+            return listVideoComplexInfo;
         }
     }
 }

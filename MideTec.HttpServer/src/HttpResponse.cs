@@ -67,7 +67,7 @@ namespace MideTec.HttpServer
             ContentType = "application/json";
             Send(stringifyJson);
         }
-        public void SendBasicUnauthentificated()
+        public void SendBasicUnauthenticated()
         {
             // Only adds the challenge header; the caller must set StatusCode to 401 first, or the
             // browser will not prompt for login.

@@ -102,7 +102,7 @@ namespace MideTec.HttpServer
                     if (path.StartsWith(basicAuth.Key) && !IsAuthorized(context.Request, basicAuth.Value))
                     {
                         response.StatusCode = (int)HttpStatusCode.Unauthorized;
-                        response.SendBasicUnauthentificated();
+                        response.SendBasicUnauthenticated();
                         return;
                     }
                 }

@@ -103,14 +103,14 @@ namespace MideTec.LogAnalyzer
             // only one missing end is added.
             if (endOfNonOperatingTimes.Count != startOfNonOperatingTimes.Count)
             {
-                DateTime logResentDate = startOfNonOperatingTimes.First();
-                if (logResentDate.Date == DateTime.Today.Date)
+                DateTime firstStartDate = startOfNonOperatingTimes.First();
+                if (firstStartDate.Date == DateTime.Today.Date)
                 {
                     endOfNonOperatingTimes.Add(DateTime.Now);
                 }
                 else
                 {
-                    DateTime lastMomentOfTheDay = new DateTime(logResentDate.Year, logResentDate.Month, logResentDate.Day, 23, 59, 59);
+                    DateTime lastMomentOfTheDay = new DateTime(firstStartDate.Year, firstStartDate.Month, firstStartDate.Day, 23, 59, 59);
                     endOfNonOperatingTimes.Add(lastMomentOfTheDay);
                 }
             }

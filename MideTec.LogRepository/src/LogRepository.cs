@@ -17,7 +17,7 @@ namespace MideTec.LogRepository
     /// </summary>
     public class LogRepository : ILogRepository
     {
-        #region Fileds
+        #region Fields
 
         private string _logPath;
 

@@ -118,12 +118,12 @@ namespace synenor
         private static void ExecuteProcess(string utilName)
         {
             // Start the child process.
-            ProcessStartInfo p = new ProcessStartInfo();
-            p.UseShellExecute = false;
-            p.FileName = utilName;
-            using (Process x = Process.Start(p))
+            ProcessStartInfo startInfo = new ProcessStartInfo();
+            startInfo.UseShellExecute = false;
+            startInfo.FileName = utilName;
+            using (Process process = Process.Start(startInfo))
             {
-                x.WaitForExit();
+                process.WaitForExit();
             }
 
         }

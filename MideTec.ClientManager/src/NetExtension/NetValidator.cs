@@ -76,9 +76,9 @@ namespace MideTec.ClientManager.NetExtension
 
         private bool IsSubnetMaskUnbrokenAndNonZero(String subnetMask)
         {
-            var converted_ip = ConvertNetParameterStringToUInt(subnetMask);
-            if (converted_ip == 0) return false;
-            UInt32 x = ~converted_ip;
+            var converted_subnet_mask = ConvertNetParameterStringToUInt(subnetMask);
+            if (converted_subnet_mask == 0) return false;
+            UInt32 x = ~converted_subnet_mask;
             UInt32 y = x + 1;
             return ((x & y) == 0);
         }

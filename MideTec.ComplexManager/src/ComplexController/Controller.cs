@@ -38,11 +38,11 @@ namespace MideTec.ComplexManager.ComplexController
         {
             var remoteEP = new IPEndPoint(controllerIP, _controllerPort);
 
-            var getSateMessage = MessageProvider.GetGetNetConfigMessage();
+            var message = MessageProvider.GetGetNetConfigMessage();
 
             // The request is sent from the socket bound to the configured local port, which then
             // reads the reply.
-            var receivedMessage = RecieveMessageFromController(remoteEP, getSateMessage);
+            var receivedMessage = ReceiveMessageFromController(remoteEP, message);
             var netConfigModel = ParseNetConfig(receivedMessage);
             
             // Null covers both a timeout and a reply that is not valid JSON.
@@ -62,10 +62,10 @@ namespace MideTec.ComplexManager.ComplexController
         {
             var remoteEP = new IPEndPoint(controllerIP, _controllerPort);
 
-            var getSateMessage = MessageProvider.GetRestartCameraMessage();
+            var message = MessageProvider.GetRestartCameraMessage();
 
             // Null on timeout never equals the confirmation, so a silent controller yields false.
-            if (RecieveMessageFromController(remoteEP, getSateMessage) == MessageProvider.GetConfirmationMessage())
+            if (ReceiveMessageFromController(remoteEP, message) == MessageProvider.GetConfirmationMessage())
             {
                 return true;
             }
@@ -85,8 +85,8 @@ namespace MideTec.ComplexManager.ComplexController
 
             // Fire-and-forget: no reply is awaited, so the caller cannot tell whether the
             // controller applied the settings.
-            var getSateMessage = MessageProvider.GetSetNetConfigMessage(config.IP, config.NetMask, config.Gateway);
-            udpClient.Send(getSateMessage, getSateMessage.Length, remoteEP);
+            var message = MessageProvider.GetSetNetConfigMessage(config.IP, config.NetMask, config.Gateway);
+            udpClient.Send(message, message.Length, remoteEP);
             udpClient.Close();
         }
 
@@ -99,9 +99,9 @@ namespace MideTec.ComplexManager.ComplexController
         {
             var remoteEP = new IPEndPoint(controllerIP, _controllerPort);
 
-            var getSateMessage = MessageProvider.GetSystemEchoCommand();
+            var message = MessageProvider.GetSystemEchoCommand();
 
-            if (RecieveMessageFromController(remoteEP, getSateMessage) == MessageProvider.GetConfirmationMessage())
+            if (ReceiveMessageFromController(remoteEP, message) == MessageProvider.GetConfirmationMessage())
             {
                 return true;
             }
@@ -115,7 +115,7 @@ namespace MideTec.ComplexManager.ComplexController
         /// <param name="controllerIPEndPoint">IPEndPoint контроллера</param>
         /// <param name="message">Сообщение контроллеру</param>
         /// <returns>Сообщение в виде строки</returns>
-        private string RecieveMessageFromController(IPEndPoint controllerIPEndPoint, byte[] message)
+        private string ReceiveMessageFromController(IPEndPoint controllerIPEndPoint, byte[] message)
         {
             // Requests share the fixed local port one at a time, so each reply reaches the call
             // that waits for it; the port is bound before the request is sent.

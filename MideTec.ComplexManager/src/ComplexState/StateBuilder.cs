@@ -180,16 +180,16 @@ namespace MideTec.ComplexManager.ComplexState
         /// <summary>
         /// Возвращает состояние по умолчанию
         /// </summary>
-        /// <param name="videComplexId">Идентификатор комплекса ВК</param>
+        /// <param name="videoComplexId">Идентификатор комплекса ВК</param>
         /// <returns>Состояние по умолчанию</returns>
-        private State GetDefaultState(int videComplexId)
+        private State GetDefaultState(int videoComplexId)
         {
             // Power on and heater normal by default so an unseen complex raises no alarms.
             var result = new State
             {
                 CameraConnection = false,
                 ControllerConnection = false,
-                Id = videComplexId,
+                Id = videoComplexId,
                 IsGlassHeaterSwitchOn = false,
                 IsHeaterNormal = true,
                 IsHeaterSwitchOn = false,
