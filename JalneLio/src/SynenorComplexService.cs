@@ -260,7 +260,7 @@ namespace JalneLio
             {
                 new VideoComplexModel{Id=(int)VideoComplexModels.Synenor, ModelName = "УСВК-0-220"},
                 new VideoComplexModel{Id=(int)VideoComplexModels.BSP, ModelName = "УПВК-0-220"}
-            }.ToList();
+            };
         }
 
         #endregion

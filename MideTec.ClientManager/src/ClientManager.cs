@@ -65,11 +65,10 @@ namespace MideTec.ClientManager
         // Сереализация объекта в json
         private string JsonCamelCase(object data)
         {
-            var serializedData = JsonConvert.SerializeObject(data, Formatting.Indented, new Newtonsoft.Json.JsonSerializerSettings
+            return JsonConvert.SerializeObject(data, Formatting.Indented, new Newtonsoft.Json.JsonSerializerSettings
             {
                 ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver()
             });
-            return serializedData;
         }
 
         // Инициализация API для работы с объектами

@@ -133,7 +133,7 @@ namespace MideTec.ComplexManager
             // Complexes deleted from the provider after the last poll still have a state here, so
             // they are filtered out by looking each one up again; this costs one provider call per
             // state.
-            var result = _videoComplexStates
+            return _videoComplexStates
                 .Select(state => new VideoComplexState
                 {
                     CameraConnection = state.CameraConnection,
@@ -150,7 +150,6 @@ namespace MideTec.ComplexManager
                 })
                 .Where(state => _videoComplexProvider.SelectById(state.VideoComplexId) != null)
                 .ToList();
-            return result;
         }
 
         /// <summary>

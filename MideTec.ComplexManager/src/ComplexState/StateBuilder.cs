@@ -36,12 +36,12 @@ namespace MideTec.ComplexManager.ComplexState
         /// <returns>Новое состояние комплексов ВК</returns>
         public IEnumerable<State> BuildStates(IEnumerable<State> prevStates, IEnumerable<ComplexPollResult> pollResults)
         {
-            var result = pollResults.Select(pollResult =>
+            return pollResults.Select(pollResult =>
             {
                 // SingleOrDefault throws if the previous states contain the same id twice.
                 var prevState = prevStates.Where(state => state.Id == pollResult.Id).SingleOrDefault();
                 bool isPrevStateExist = prevState != null;
-                State state = new State();
+                State state;
                 if (pollResult.ControllerConnection)
                 {
                     state = GetStateByPollResult(pollResult);
@@ -63,7 +63,6 @@ namespace MideTec.ComplexManager.ComplexState
                 return state;
             })
             .ToList();
-            return result;
         }
 
         /// <summary>
@@ -159,7 +158,7 @@ namespace MideTec.ComplexManager.ComplexState
         /// <returns>Копия состояния</returns>
         private State GetPrevStateCopy(State prevState)
         {
-            var result = new State
+            return new State
             {
                 CameraConnection = prevState.CameraConnection,
                 ControllerConnection = prevState.ControllerConnection,
@@ -174,7 +173,6 @@ namespace MideTec.ComplexManager.ComplexState
                 Temperature = prevState.Temperature,
                 CameraMode = prevState.CameraMode
             };
-            return result;
         }
 
         /// <summary>
@@ -185,7 +183,7 @@ namespace MideTec.ComplexManager.ComplexState
         private State GetDefaultState(int videoComplexId)
         {
             // Power on and heater normal by default so an unseen complex raises no alarms.
-            var result = new State
+            return new State
             {
                 CameraConnection = false,
                 ControllerConnection = false,
@@ -200,7 +198,6 @@ namespace MideTec.ComplexManager.ComplexState
                 Temperature = 0,
                 CameraMode = 0
             };
-            return result;
         }
 
         /// <summary>
@@ -212,7 +209,7 @@ namespace MideTec.ComplexManager.ComplexState
         {
             // Alarm and heater flags are left unset here; BuildStates fills them from the previous
             // state.
-            var result = new State
+            return new State
             {
                 CameraConnection = pollResult.CameraConnection,
                 ControllerConnection = pollResult.ControllerConnection,
@@ -224,7 +221,6 @@ namespace MideTec.ComplexManager.ComplexState
                 Temperature = pollResult.Temperature,
                 CameraMode = pollResult.CameraMode
             };
-            return result;
         }
     }
 }
