@@ -127,14 +127,14 @@ namespace JalneLio
             }
         }
 
-        private bool DoesDirectoryExist(string dataDirectoryPath)
+        private bool DoesDirectoryExist(string directoryPath)
         {
-            return Directory.Exists(dataDirectoryPath);
+            return Directory.Exists(directoryPath);
         }
 
-        private void CreateDirectory(string dataDirectoryPath)
+        private void CreateDirectory(string directoryPath)
         {
-            Directory.CreateDirectory(dataDirectoryPath);
+            Directory.CreateDirectory(directoryPath);
         }
 
         #region object provider implementation
